@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Interop;
 using System.Windows.Markup;
@@ -100,16 +101,16 @@ namespace System.Windows
         public void Fill(object target, XElement element)
         {
             Type type = target.GetType();
-            foreach (XAttribute attribute in element.Attributes())
+            foreach (XAttribute attribute in element.Attributes().Where(a => !a.IsNamespaceDeclaration))
             {
                 string name = attribute.Name.LocalName;
-                if (attribute.IsNamespaceDeclaration || (attribute.Name.NamespaceName == XamlNamespace && name != "Name"))
-                {
-                    continue;
-                }
                 if (attribute.Name.NamespaceName == XamlNamespace)
                 {
-                    ((FrameworkElement)m_component).m_names[attribute.Value] = target;
+                    // x:Class and x:Key are read where they are used.
+                    if (name == "Name")
+                    {
+                        ((FrameworkElement)m_component).m_names[attribute.Value] = target;
+                    }
                 }
                 else if (type.GetEvent(name) is EventInfo handler)
                 {

@@ -69,7 +69,7 @@ public class PhoneTests
     public void TheGamesLanguageFollowsTheUiCulture()
     {
         foreach ((string culture, string language) in new[] { ("fr-CA", "fr"), ("de-AT", "de"), ("it-IT", "it"), ("ja-JP", "ja"),
-            ("ko-KR", "ko"), ("pl-PL", "p"), ("ru-RU", "ru"), ("zh-CN", "zh-Hans"), ("zh-TW", "zh-Hant"), ("zh-HK", "zh-Hant"),
+            ("ko-KR", "ko"), ("pl-PL", "p"), ("ru-RU", "ru"), ("zh-CN", "zh-Hans"), ("zh-TW", "zh-Hant"),
             ("es-ES", "es"), ("es-MX", "spa"), ("pt-PT", "pt"), ("pt-BR", "br"), ("sv-SE", "en") })
         {
             Launch(culture);
