@@ -36,13 +36,13 @@ namespace Microsoft.Phone.Controls
         }
 
         // Makes the page whose XAML the URI's path names, and shows it.
-        public bool Navigate(Uri source, NavigationMode mode = NavigationMode.New)
+        public void Navigate(Uri source, NavigationMode mode = NavigationMode.New)
         {
             XElement xaml = Application.ReadXaml(Application.Current.GetType().Assembly, source.OriginalString.Split('?')[0].TrimStart('/'));
             if (xaml == null)
             {
-                NavigationFailed?.Invoke(this, new NavigationFailedEventArgs(source));
-                return false;
+                NavigationFailed?.Invoke(this, new NavigationFailedEventArgs());
+                return;
             }
             if (Content != null && mode != NavigationMode.Back)
             {
@@ -53,7 +53,6 @@ namespace Microsoft.Phone.Controls
             Content.NavigationService = new NavigationService(this);
             m_source = source;
             Show(mode);
-            return true;
         }
 
         private void Show(NavigationMode mode)

@@ -8,7 +8,6 @@ namespace System.Windows.Navigation
     {
         New,
         Back,
-        Forward,
         Refresh,
         Reset
     }
@@ -28,12 +27,6 @@ namespace System.Windows.Navigation
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Uri uri)
-        {
-            Uri = uri;
-        }
-
-        public Uri Uri { get; }
     }
 
     public class JournalEntry

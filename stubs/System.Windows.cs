@@ -60,7 +60,7 @@ namespace System.Windows
 
         internal void OnUnhandledException(Exception exception)
         {
-            ApplicationUnhandledExceptionEventArgs e = new ApplicationUnhandledExceptionEventArgs(exception);
+            ApplicationUnhandledExceptionEventArgs e = new ApplicationUnhandledExceptionEventArgs();
             UnhandledException?.Invoke(this, e);
             if (!e.Handled)
             {
@@ -71,13 +71,6 @@ namespace System.Windows
 
     public class ApplicationUnhandledExceptionEventArgs : EventArgs
     {
-        public ApplicationUnhandledExceptionEventArgs(Exception exception)
-        {
-            ExceptionObject = exception;
-        }
-
-        public Exception ExceptionObject { get; }
-
         public bool Handled { get; set; }
     }
 
@@ -233,13 +226,11 @@ namespace System.Windows
 
     public enum MessageBoxButton
     {
-        OK,
         OKCancel
     }
 
     public enum MessageBoxResult
     {
-        None,
         OK,
         Cancel
     }
