@@ -66,9 +66,10 @@ namespace Microsoft.Phone.Controls
             }
         }
 
-        // On return to the app, the page in view is navigated to again.
+        // On return to the app, the page in view is navigated to again, and its elements are loaded again.
         internal void ShowAgain()
         {
+            Content.Unload();
             Show(NavigationMode.Back);
         }
 

@@ -201,7 +201,7 @@ namespace System.Windows
             get { return new FrameworkElement[0]; }
         }
 
-        // Raised once, when the element first stands in the tree that the root visual shows.
+        // Raised when the element comes to stand in the tree that the root visual shows.
         internal void Load()
         {
             if (m_loaded)
@@ -213,6 +213,16 @@ namespace System.Windows
             foreach (FrameworkElement child in LogicalChildren)
             {
                 child.Load();
+            }
+        }
+
+        // Taken out of the tree: the next Load raises Loaded again.
+        internal void Unload()
+        {
+            m_loaded = false;
+            foreach (FrameworkElement child in LogicalChildren)
+            {
+                child.Unload();
             }
         }
     }

@@ -272,9 +272,11 @@ public class PhoneTests
     public void ObscuringTheAppTellsTheGame()
     {
         Launch();
+        Phone.Input("deactivate");
+        Phone.Input("activate");
         Phone.Input("obscure");
         Phone.Input("unobscure");
-        Assert.EndsWith("game: OnObscured(True)\ngame: OnObscured(False)\n", m_shown.ToString());
+        Assert.EndsWith("game: renders 768 x 1280\ngame: OnObscured(True)\ngame: OnObscured(False)\n", m_shown.ToString());
     }
 
     [Fact]

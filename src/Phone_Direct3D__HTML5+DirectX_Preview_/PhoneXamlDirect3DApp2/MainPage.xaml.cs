@@ -581,11 +581,16 @@ namespace PhoneXamlDirect3DApp2
 
             my_language = language;
 
-            m_dispatcherTimer = new DispatcherTimer();
-            m_dispatcherTimer.Interval = TimeSpan.FromTicks(10000L);  // <-- HACK: 1ms timer instead of 33ms timer!!!!!!!!!!    This makes it less smooth but then don't get stuttering
-            m_dispatcherTimer.Tick += new EventHandler(frameworkDispatcherTimer_Tick);
-            FrameworkDispatcher.Update();
-            m_dispatcherTimer.Start();
+            // Loaded comes again on each return to the page: the timer, the event thread and the handlers are made once.
+            bool firstLoad = m_dispatcherTimer == null;
+            if (firstLoad)
+            {
+                m_dispatcherTimer = new DispatcherTimer();
+                m_dispatcherTimer.Interval = TimeSpan.FromTicks(10000L);  // <-- HACK: 1ms timer instead of 33ms timer!!!!!!!!!!    This makes it less smooth but then don't get stuttering
+                m_dispatcherTimer.Tick += new EventHandler(frameworkDispatcherTimer_Tick);
+                FrameworkDispatcher.Update();
+                m_dispatcherTimer.Start();
+            }
 
             if (MediaPlayer.State == MediaState.Playing)
             {
@@ -685,14 +690,20 @@ namespace PhoneXamlDirect3DApp2
             m_d3dInterop.RenderResolution = m_d3dInterop.NativeResolution;
 
 
-            Alpha alpha = new Alpha(m_d3dInterop, this);
-            Thread thread = new Thread(new ThreadStart(alpha.Beta));
-            thread.Start();
+            if (firstLoad)
+            {
+                Alpha alpha = new Alpha(m_d3dInterop, this);
+                Thread thread = new Thread(new ThreadStart(alpha.Beta));
+                thread.Start();
+            }
 
             SystemTray.IsVisible = false;
 
-            ((App)Application.Current).RootFrame.Obscured += ObscuredHandler;
-            ((App)Application.Current).RootFrame.Unobscured += UnobscuredHandler;
+            if (firstLoad)
+            {
+                ((App)Application.Current).RootFrame.Obscured += ObscuredHandler;
+                ((App)Application.Current).RootFrame.Unobscured += UnobscuredHandler;
+            }
 
             DrawingSurface.SetContentProvider(m_d3dInterop.CreateContentProvider());
             DrawingSurface.SetManipulationHandler(m_d3dInterop);
