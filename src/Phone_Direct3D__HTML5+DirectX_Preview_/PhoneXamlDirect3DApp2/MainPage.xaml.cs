@@ -32,11 +32,11 @@ namespace PhoneXamlDirect3DApp2
     {
         public static uint my_music_state = 0;
         Direct3DInterop m_d3dInterop = new Direct3DInterop();
-        public class Alpha
+        public class GameEventListener
         {
             private Direct3DInterop m_interop;
             private MainPage m_mainPage;
-            public Alpha(Direct3DInterop interop,MainPage mainPage)
+            public GameEventListener(Direct3DInterop interop,MainPage mainPage)
             {
                 this.m_interop = interop;
                 this.m_mainPage = mainPage;
@@ -62,7 +62,7 @@ namespace PhoneXamlDirect3DApp2
                 }
                 return retval;
             }
-            public void Beta()
+            public void Listen()
             {
                 while(true)
                 {
@@ -692,8 +692,8 @@ namespace PhoneXamlDirect3DApp2
 
             if (firstLoad)
             {
-                Alpha alpha = new Alpha(m_d3dInterop, this);
-                Thread thread = new Thread(new ThreadStart(alpha.Beta));
+                GameEventListener listener = new GameEventListener(m_d3dInterop, this);
+                Thread thread = new Thread(new ThreadStart(listener.Listen));
                 thread.Start();
             }
 
