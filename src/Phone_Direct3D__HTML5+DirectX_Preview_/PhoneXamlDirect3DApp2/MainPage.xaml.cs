@@ -41,9 +41,8 @@ namespace PhoneXamlDirect3DApp2
                 this.m_interop = interop;
                 this.m_mainPage = mainPage;
             }
-            public void dispath_async(int _idx)
+            public void dispatch_async(int idx)
             {
-                int idx = _idx;
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
                         m_interop.dispatch_async_uithread(idx);
@@ -75,8 +74,8 @@ namespace PhoneXamlDirect3DApp2
                         m_interop.get_message_event_data(bytes);
 
                         var sb = new System.Text.StringBuilder(param);
-                        foreach (var singlebte in bytes)
-                            sb.Append((char)singlebte);
+                        foreach (var singleByte in bytes)
+                            sb.Append((char)singleByte);
 
                         string messageString = sb.ToString();
 
@@ -90,11 +89,11 @@ namespace PhoneXamlDirect3DApp2
                         m_interop.get_message_event_data(bytes);
 
                         var sb = new System.Text.StringBuilder(param);
-                        foreach (var singlebte in bytes)
-                            sb.Append((char)singlebte);
+                        foreach (var singleByte in bytes)
+                            sb.Append((char)singleByte);
 
                         int idx      = Convert.ToInt32(sb.ToString());
-                        this.dispath_async(idx);
+                        this.dispatch_async(idx);
                     }
                     else if (result == 3)
                     {
@@ -102,8 +101,8 @@ namespace PhoneXamlDirect3DApp2
                         m_interop.get_message_event_data2(bytes);
 
                         var sb = new System.Text.StringBuilder(param);
-                        foreach (var singlebte in bytes)
-                            sb.Append((char)singlebte);
+                        foreach (var singleByte in bytes)
+                            sb.Append((char)singleByte);
 
                         string messageString = sb.ToString();
 
@@ -116,7 +115,7 @@ namespace PhoneXamlDirect3DApp2
             }
         }
 
-        public static bool my_nagivatedto_call = false;
+        public static bool my_navigatedto_call = false;
 
         public void save_picture()
         {
@@ -205,7 +204,7 @@ namespace PhoneXamlDirect3DApp2
             }
             else if (message == "check_NavigatedTo")
             {
-                if (my_nagivatedto_call)
+                if (my_navigatedto_call)
                 {
                     return "1";
                 }
@@ -259,7 +258,7 @@ namespace PhoneXamlDirect3DApp2
             }
             else if (message == "reset_NavigatedTo")
             {
-                my_nagivatedto_call = false;
+                my_navigatedto_call = false;
             }
             else if (message == "open_ShowPolicy")
             {
@@ -457,7 +456,7 @@ namespace PhoneXamlDirect3DApp2
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             string uri = ((Uri)e.Uri).ToString();
-            my_nagivatedto_call = true;
+            my_navigatedto_call = true;
 
             string prefix = "SessionID=pdlc-";
             if (uri.Contains(prefix))
