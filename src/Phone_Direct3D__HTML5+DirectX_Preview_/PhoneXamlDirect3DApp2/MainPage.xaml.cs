@@ -120,13 +120,13 @@ namespace PhoneXamlDirect3DApp2
         public void save_picture()
         {
             // Create virtual store and file stream.
-            string R = "TempJPEG";
-            IsolatedStorageFile Q = IsolatedStorageFile.GetUserStoreForApplication();
-            if (Q.FileExists(R))
+            string tempJpegName = "TempJPEG";
+            IsolatedStorageFile myStore = IsolatedStorageFile.GetUserStoreForApplication();
+            if (myStore.FileExists(tempJpegName))
             {
-                Q.DeleteFile(R);
+                myStore.DeleteFile(tempJpegName);
             }
-            IsolatedStorageFileStream isFileStream = Q.CreateFile(R);
+            IsolatedStorageFileStream isFileStream = myStore.CreateFile(tempJpegName);
             try
             {
                 //HACK: reloading the image to ensure the bitmap is loaded, jpg format is silly and everything is
@@ -142,7 +142,7 @@ namespace PhoneXamlDirect3DApp2
                 isFileStream2.Close();
                 bmp = null;
 
-                isFileStream = Q.OpenFile(R, FileMode.Open, FileAccess.Read);
+                isFileStream = myStore.OpenFile(tempJpegName, FileMode.Open, FileAccess.Read);
                 MediaLibrary library = new MediaLibrary();
                 library.SavePicture("SavedPicture.jpg", isFileStream);
             }
