@@ -455,7 +455,7 @@ namespace PhoneXamlDirect3DApp2
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
-            string uri = ((Uri)e.Uri).ToString();
+            string uri = e.Uri.ToString();
             my_navigatedto_call = true;
 
             string prefix = "SessionID=pdlc-";
@@ -502,12 +502,10 @@ namespace PhoneXamlDirect3DApp2
                 };
 
                 var TileToFind = ShellTile.ActiveTiles.First();
-                int count2 = ShellTile.ActiveTiles.Count();
 
-                TileToFind.GetType();
                 if (TileToFind != null)
                 {
-                    TileToFind.Update((ShellTileData)NewTileData);
+                    TileToFind.Update(NewTileData);
                 }
 
             }
@@ -585,7 +583,7 @@ namespace PhoneXamlDirect3DApp2
             if (firstLoad)
             {
                 m_dispatcherTimer = new DispatcherTimer();
-                m_dispatcherTimer.Interval = TimeSpan.FromTicks(10000L);  // <-- HACK: 1ms timer instead of 33ms timer!!!!!!!!!!    This makes it less smooth but then don't get stuttering
+                m_dispatcherTimer.Interval = TimeSpan.FromTicks(TimeSpan.TicksPerMillisecond);  // <-- HACK: 1ms timer instead of 33ms timer!!!!!!!!!!    This makes it less smooth but then don't get stuttering
                 m_dispatcherTimer.Tick += new EventHandler(frameworkDispatcherTimer_Tick);
                 FrameworkDispatcher.Update();
                 m_dispatcherTimer.Start();
