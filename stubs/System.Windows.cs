@@ -268,6 +268,7 @@ namespace System.Windows
         // The user's answer, given by the phone's part.
         public static void Answer(MessageBoxResult result)
         {
+            s_isShown = false;
             s_answers.Add(result);
         }
     }
